@@ -114,11 +114,11 @@ namespace BravaZo
 
                 // Only active lines are loaded, so inactive lines never appear here and are never
                 // re-saved from this form.
-                _lines = new BindingList<PlantLine>(_store.GetPlantLines(onlyActive: true));
+                _lines = new BindingList<PlantLine>(_store.GetPlantLines(includeInactive: false));
                 gridLines.DataSource = _lines;
 
                 // HH:mm is carried as text both ways.
-                _shifts = new BindingList<ShiftRow>(_store.GetShifts(onlyActive: true)
+                _shifts = new BindingList<ShiftRow>(_store.GetShifts(includeInactive: false)
                     .Select(s => new ShiftRow
                     {
                         Id = s.Id,

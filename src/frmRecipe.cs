@@ -75,7 +75,7 @@ namespace BravaZo
                 slkItem.Properties.DataSource = items;
                 riItem.DataSource = items;
 
-                var lines = _store.GetPlantLines();
+                var lines = _store.GetPlantLines(false);
                 lkLine.Properties.DataSource = lines;
                 riStageLine.DataSource = lines;
 
