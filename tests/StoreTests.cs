@@ -17,7 +17,7 @@ namespace BravaZo.Tests
         public void StartSetsUpTheTablesOnceAndListsOpenBatches()
         {
             ProductionSchema.Ensure(null);
-            Assert.Equal(1, Store.GetPlantLines(true).Count);
+            Assert.Single(Store.GetPlantLines(true));
             Assert.Empty(Store.GetOrders(false));
             _db.PlanBatch();
             Assert.Single(Store.GetOrders(false));
