@@ -15,9 +15,8 @@ namespace DevExpress.XtraBars
 {
     public class ItemClickEventArgs : EventArgs
     {
-        public ItemClickEventArgs(BarItem item, BarItemLink link) { Item = item; Link = link; }
+        public ItemClickEventArgs(BarItem item) { Item = item; }
         public BarItem Item { get; }
-        public BarItemLink Link { get; }
     }
 
     public delegate void ItemClickEventHandler(object sender, ItemClickEventArgs e);
@@ -31,7 +30,6 @@ namespace DevExpress.XtraBars
     public class BarItemImageOptions
     {
         public SvgImage SvgImage { get; set; }
-        public Image Image { get; set; }
     }
 
     /// <summary>A command with a caption. Controls that show it listen to Changed.</summary>
@@ -55,10 +53,10 @@ namespace DevExpress.XtraBars
 
         protected void OnChanged() => Changed?.Invoke(this, EventArgs.Empty);
 
-        /// <summary>What a click on one of the item's links does.</summary>
-        public virtual void PerformClick(BarItemLink link = null)
+        /// <summary>What a click on the item's button or its shortcut does.</summary>
+        public virtual void PerformClick()
         {
-            ItemClick?.Invoke(this, new ItemClickEventArgs(this, link));
+            ItemClick?.Invoke(this, new ItemClickEventArgs(this));
         }
     }
 
@@ -80,58 +78,41 @@ namespace DevExpress.XtraBars
                 if (_checked == value) return;
                 _checked = value;
                 OnChanged();
-                CheckedChanged?.Invoke(this, new ItemClickEventArgs(this, null));
+                CheckedChanged?.Invoke(this, new ItemClickEventArgs(this));
             }
         }
 
-        public override void PerformClick(BarItemLink link = null)
+        public override void PerformClick()
         {
             Checked = !Checked;
-            base.PerformClick(link);
+            base.PerformClick();
         }
     }
 
-    public class BarItemLink
-    {
-        internal BarItemLink(BarItem item) { Item = item; }
-        public BarItem Item { get; }
-    }
-
-    public class BarItemLinkCollection : List<BarItemLink>
-    {
-        internal event EventHandler Changed;
-
-        public BarItemLink Add(BarItem item)
-        {
-            var link = new BarItemLink(item);
-            base.Add(link);
-            Changed?.Invoke(this, EventArgs.Empty);
-            return link;
-        }
-    }
+    /// <summary>The items a group or status bar shows, in order.</summary>
+    public class BarItemLinkCollection : List<BarItem> { }
 
     public class BarItems : List<BarItem> { }
 
     /// <summary>Builds the controls that show bar items and keeps them in step with the items.</summary>
     internal static class BarItemViews
     {
-        public static Control Create(BarItemLink link, bool large)
+        public static Control Create(BarItem item, bool large)
         {
-            var item = link.Item;
             Control view;
             if (item is BarStaticItem)
                 view = new Label { AutoSize = true, Padding = new Padding(4, 4, 12, 0) };
             else if (item is BarCheckItem check)
             {
                 var box = new CheckBox { Appearance = Appearance.Button, TextAlign = ContentAlignment.MiddleCenter };
-                box.Click += (s, e) => { check.PerformClick(link); box.Checked = check.Checked; };
+                box.Click += (s, e) => check.PerformClick();
                 box.AutoCheck = false;
                 view = box;
             }
             else
             {
                 var button = new Button();
-                button.Click += (s, e) => item.PerformClick(link);
+                button.Click += (s, e) => item.PerformClick();
                 view = button;
             }
             if (view is ButtonBase face)
@@ -141,7 +122,7 @@ namespace DevExpress.XtraBars
                 face.TabStop = false;
                 face.FlatStyle = FlatStyle.Flat;
                 face.FlatAppearance.BorderSize = 0;
-                face.FlatAppearance.MouseOverBackColor = SystemColors.GradientInactiveCaption;
+                face.FlatAppearance.MouseOverBackColor = SystemColors.ControlLightLight;
                 face.FlatAppearance.CheckedBackColor = SystemColors.GradientActiveCaption;
             }
             EventHandler update = (s, e) =>
@@ -214,12 +195,6 @@ namespace DevExpress.XtraBars.Ribbon
         public RibbonQuickAccessToolbar Toolbar { get; } = new RibbonQuickAccessToolbar();
         public RibbonStatusBar StatusBar { get; set; }
 
-        public RibbonPage SelectedPage
-        {
-            get => _page ?? Pages.FirstOrDefault();
-            set { _page = value; Build(); }
-        }
-
         public void BeginInit() { }
         public void EndInit() { Build(); }
 
@@ -255,7 +230,7 @@ namespace DevExpress.XtraBars.Ribbon
                 c.Dispose();
             _strip.Controls.Clear();
             _groups.Controls.Clear();
-            var selected = SelectedPage;
+            var selected = _page ?? Pages.FirstOrDefault();
             foreach (var page in Pages)
             {
                 var tab = new Label
@@ -268,15 +243,15 @@ namespace DevExpress.XtraBars.Ribbon
                     Font = page == selected ? new Font(Font, FontStyle.Bold) : Font
                 };
                 var p = page;
-                tab.Click += (s, e) => SelectedPage = p;
+                tab.Click += (s, e) => { _page = p; Build(); };
                 _strip.Controls.Add(tab);
             }
             if (selected == null) return;
             foreach (var group in selected.Groups)
             {
                 var buttons = new FlowLayoutPanel { Dock = DockStyle.Fill, WrapContents = false, Padding = new Padding(2) };
-                foreach (var link in group.ItemLinks)
-                    buttons.Controls.Add(BarItemViews.Create(link, true));
+                foreach (var item in group.ItemLinks)
+                    buttons.Controls.Add(BarItemViews.Create(item, true));
                 var caption = new Label { Text = group.Text, Dock = DockStyle.Bottom, Height = 16, TextAlign = ContentAlignment.MiddleCenter, ForeColor = SystemColors.GrayText };
                 var box = new Panel { Height = GroupsHeight - 8, Margin = new Padding(2, 2, 0, 2), BorderStyle = BorderStyle.FixedSingle };
                 box.Controls.Add(buttons);
@@ -298,7 +273,6 @@ namespace DevExpress.XtraBars.Ribbon
             Dock = DockStyle.Bottom;
             Height = 24;
             Controls.Add(_panel);
-            ItemLinks.Changed += (s, e) => Build();
         }
 
         public BarItemLinkCollection ItemLinks { get; } = new BarItemLinkCollection();
@@ -310,12 +284,13 @@ namespace DevExpress.XtraBars.Ribbon
             e.Graphics.DrawLine(SystemPens.ControlDark, 0, 0, Width, 0);
         }
 
-        private void Build()
+        protected override void OnHandleCreated(EventArgs e)
         {
+            base.OnHandleCreated(e);
             foreach (Control c in _panel.Controls.Cast<Control>().ToList()) c.Dispose();
             _panel.Controls.Clear();
-            foreach (var link in ItemLinks)
-                _panel.Controls.Add(BarItemViews.Create(link, false));
+            foreach (var item in ItemLinks)
+                _panel.Controls.Add(BarItemViews.Create(item, false));
         }
     }
 

@@ -98,7 +98,6 @@ namespace DevExpress.XtraEditors.Repository
         public decimal MinValue { get; set; }
         public decimal MaxValue { get; set; }
         public bool IsFloatValue { get; set; } = true;
-        public decimal Increment { get; set; } = 1m;
 
         /// <summary>Keeps a value within MinValue..MaxValue, unless both are 0 (no limits).</summary>
         internal decimal Limit(decimal value)

@@ -13,8 +13,7 @@ namespace DevExpress.XtraTab
 
     public class TabPageChangedEventArgs : EventArgs
     {
-        public TabPageChangedEventArgs(XtraTabPage prevPage, XtraTabPage page) { PrevPage = prevPage; Page = page; }
-        public XtraTabPage PrevPage { get; }
+        public TabPageChangedEventArgs(XtraTabPage page) { Page = page; }
         public XtraTabPage Page { get; }
     }
 
@@ -56,9 +55,8 @@ namespace DevExpress.XtraTab
         {
             var page = SelectedTabPage;
             if (page == _shown) return;
-            var prev = _shown;
             _shown = page;
-            SelectedPageChanged?.Invoke(this, new TabPageChangedEventArgs(prev, page));
+            SelectedPageChanged?.Invoke(this, new TabPageChangedEventArgs(page));
         }
 
         public void BeginInit() { }

@@ -9,7 +9,6 @@ namespace DevExpress.Utils
     public enum DefaultBoolean { True, False, Default }
     public enum FormatType { None, Numeric, DateTime, Custom }
     public enum VertAlignment { Default, Top, Center, Bottom }
-    public enum HorzAlignment { Default, Near, Center, Far }
     public enum WordWrap { Default, Wrap, NoWrap }
 
     /// <summary>A format string and its kind; Format applies it to a value.</summary>
@@ -31,24 +30,19 @@ namespace DevExpress.Utils
     public class TextOptions
     {
         public VertAlignment VAlignment { get; set; }
-        public HorzAlignment HAlignment { get; set; }
         public WordWrap WordWrap { get; set; }
     }
 
     public class AppearanceOptions
     {
         public bool UseFont { get; set; }
-        public bool UseForeColor { get; set; }
-        public bool UseBackColor { get; set; }
         public bool UseTextOptions { get; set; }
     }
 
-    /// <summary>Font, colours and text options; the controls read only what they draw.</summary>
+    /// <summary>A font and text options for a control's text.</summary>
     public class AppearanceObject
     {
         public Font Font { get; set; }
-        public Color ForeColor { get; set; }
-        public Color BackColor { get; set; }
         public AppearanceOptions Options { get; } = new AppearanceOptions();
         public TextOptions TextOptions { get; } = new TextOptions();
     }
