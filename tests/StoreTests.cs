@@ -7,9 +7,11 @@ using Xunit;
 namespace BravaZo.Tests
 {
     /// <summary>The store calls behind each window's actions, on a fresh database with the sample inventory.</summary>
-    public class StoreTests
+    public class StoreTests : IDisposable
     {
         private readonly TestDb _db = new TestDb();
+
+        public void Dispose() => _db.Dispose();
         private ProductionStore Store => _db.Store;
         private const string User = TestDb.User;
 

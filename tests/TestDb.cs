@@ -13,17 +13,17 @@ namespace BravaZo.Tests
     /// (which brings the sample inventory), the production tables, and a plant line and recipe
     /// for the biscuits the sample items make.
     /// </summary>
-    public class TestDb
+    public class TestDb : IDisposable
     {
         public const string User = "tester";
         public readonly ProductionStore Store;
         public readonly int LineId;
         public readonly int RecipeId;
+        private readonly string _file = Path.Combine(Path.GetTempPath(), "bravazo-" + Guid.NewGuid().ToString("N") + ".db");
 
         public TestDb()
         {
-            string cs = "Data Source=" + Path.Combine(Path.GetTempPath(), "bravazo-" + Guid.NewGuid().ToString("N") + ".db");
-            DbConfig.MainConnectionString = cs;
+            DbConfig.MainConnectionString = "Data Source=" + _file;
             ProductionSchema.Ensure(null);
             Store = new ProductionStore();
             var s = Store.GetSettings();
@@ -34,6 +34,8 @@ namespace BravaZo.Tests
             LineId = Store.SavePlantLine(new PlantLine { Code = "L1", Name = "Oven line", RatedUnitsPerHour = 100, CostPerHour = 45 });
             RecipeId = Store.SaveRecipe(Recipe(1), User);
         }
+
+        public void Dispose() => File.Delete(_file);
 
         /// <summary>10 kg of biscuits: two stages of 1 h and 2 h, five lines and two QC checks.</summary>
         public ProdRecipe Recipe(int version)

@@ -12,9 +12,11 @@ using Xunit;
 namespace BravaZo.Tests
 {
     /// <summary>Each window opened on a seeded database, as the program opens it, and used through its controls.</summary>
-    public class WindowTests
+    public class WindowTests : IDisposable
     {
         private readonly TestDb _db = new TestDb();
+
+        public void Dispose() => _db.Dispose();
 
         [Fact]
         public void MainWindowListsBatchesAndPlansOneFromTheRecipesTab()
