@@ -37,8 +37,8 @@ namespace BravaZo.Data
                 default: return "A batch can't be set to '" + to + "'.";
             }
             if (allowedFrom.Contains(from)) return null;
-            if (from == to) return "The batch is already " + Describe(from) + ".";
             string what = Describe(from);
+            if (from == to) return "The batch is already " + what + ".";
             string batch = what.Length == 0 ? "This batch" : ("aeiou".IndexOf(what[0]) >= 0 ? "An " : "A ") + what + " batch";
             return batch + " can't be " + Verb(to) + ".";
         }

@@ -45,7 +45,7 @@ namespace MelvinixDataLib
         }
 
         /// <summary>Runs one command with name/value pairs: text as nvarchar, numbers as float, null as NULL.</summary>
-        internal static void Run(SqlConnection cn, string sql, params object[] parameters)
+        private static void Run(SqlConnection cn, string sql, params object[] parameters)
         {
             using (SqlCommand cmd = new SqlCommand(sql, cn))
             {

@@ -213,7 +213,7 @@ namespace System.Data.SqlClient
             return ToDb(v);
         }
 
-        /// <summary>A value without a declared type (DECLARE'd variables, AddWithValue).</summary>
+        /// <summary>A value without a declared type (DECLARE'd variables).</summary>
         public static object ToDb(object v)
         {
             switch (v)

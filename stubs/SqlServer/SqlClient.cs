@@ -25,11 +25,9 @@ namespace System.Data.SqlClient
         internal SqlDataReader Reader;
         internal bool Mars;
 
-        public SqlConnection() { }
         public SqlConnection(string connectionString) { ConnectionString = connectionString; }
 
         public string ConnectionString { get; set; }
-        public ConnectionState State => Session == null ? ConnectionState.Closed : ConnectionState.Open;
 
         /// <summary>Opens the database file (created when missing) and joins the ambient transaction, if any.</summary>
         public void Open()
@@ -49,7 +47,7 @@ namespace System.Data.SqlClient
             if (Session.Ambient != null) throw new InvalidOperationException("Connection currently has transaction enlisted.  Finish current transaction and retry.");
             if (Local != null) throw new InvalidOperationException("SqlConnection does not support parallel transactions.");
             Session.Begin();
-            return Local = new SqlTransaction(this, level);
+            return Local = new SqlTransaction(this);
         }
 
         public void Close()
@@ -68,10 +66,9 @@ namespace System.Data.SqlClient
     public sealed class SqlTransaction : IDisposable
     {
         private SqlConnection _cn;
-        internal SqlTransaction(SqlConnection cn, IsolationLevel level) { _cn = cn; IsolationLevel = level; }
+        internal SqlTransaction(SqlConnection cn) { _cn = cn; }
 
         public SqlConnection Connection => _cn;
-        public IsolationLevel IsolationLevel { get; }
 
         public void Commit()
         {
@@ -103,11 +100,10 @@ namespace System.Data.SqlClient
 
     public sealed class SqlParameter
     {
-        public SqlParameter() { }
         public SqlParameter(string name, SqlDbType type, int size = 0) { ParameterName = name; SqlDbType = type; Size = size; }
 
         public string ParameterName { get; set; }
-        public SqlDbType SqlDbType { get; set; } = SqlDbType.Variant;
+        public SqlDbType SqlDbType { get; set; }
         public int Size { get; set; }
         public object Value { get; set; }
     }
@@ -119,25 +115,18 @@ namespace System.Data.SqlClient
         public SqlParameter Add(SqlParameter p) { Items.Add(p); return p; }
         public SqlParameter Add(string name, SqlDbType type) => Add(new SqlParameter(name, type));
         public SqlParameter Add(string name, SqlDbType type, int size) => Add(new SqlParameter(name, type, size));
-        public SqlParameter AddWithValue(string name, object value) => Add(new SqlParameter { ParameterName = name, Value = value });
-        public int Count => Items.Count;
-        public SqlParameter this[int i] => Items[i];
-        public SqlParameter this[string name] => Items.Find(p => Key(p.ParameterName) == Key(name));
-        public void Clear() => Items.Clear();
 
         internal static string Key(string name) => (name != null && name.StartsWith("@") ? name : "@" + name).ToLowerInvariant();
     }
 
     public sealed class SqlCommand : IDisposable
     {
-        public SqlCommand() { }
         public SqlCommand(string sql, SqlConnection cn) { CommandText = sql; Connection = cn; }
         public SqlCommand(string sql, SqlConnection cn, SqlTransaction tx) : this(sql, cn) { Transaction = tx; }
 
         public string CommandText { get; set; }
         public SqlConnection Connection { get; set; }
         public SqlTransaction Transaction { get; set; }
-        public int CommandTimeout { get; set; } = 30;
         public SqlParameterCollection Parameters { get; } = new SqlParameterCollection();
 
         /// <summary>Rows changed by the batch's INSERT, UPDATE and DELETE statements, or -1 when it had none.</summary>
@@ -154,7 +143,7 @@ namespace System.Data.SqlClient
         public SqlDataReader ExecuteReader()
         {
             TSqlRun run = Run("ExecuteReader");
-            var r = new SqlDataReader(run.Sets, run.Affected, Connection);
+            var r = new SqlDataReader(run.Sets, Connection);
             if (!Connection.Mars) Connection.Reader = r;
             return r;
         }
@@ -195,16 +184,16 @@ namespace System.Data.SqlClient
     {
         private readonly List<Rows> _sets;
         private readonly SqlConnection _cn;
-        private int _set, _row = -1;
+        private int _row = -1;
 
-        internal SqlDataReader(List<Rows> sets, int affected, SqlConnection cn)
+        internal SqlDataReader(List<Rows> sets, SqlConnection cn)
         {
             _sets = sets;
             _cn = cn;
-            RecordsAffected = affected;
         }
 
-        private Rows Cur => _set < _sets.Count ? _sets[_set] : null;
+        /// <summary>The first result; the module reads no other.</summary>
+        private Rows Cur => _sets.Count > 0 ? _sets[0] : null;
         private object Raw(int i)
         {
             if (IsClosed) throw new InvalidOperationException("Invalid attempt to read when the reader is closed.");
@@ -213,30 +202,18 @@ namespace System.Data.SqlClient
         }
 
         public bool IsClosed { get; private set; }
-        public int RecordsAffected { get; }
         public int FieldCount => Cur?.Names.Length ?? 0;
-        public bool HasRows => Cur != null && Cur.Data.Count > 0;
 
         public bool Read() => Cur != null && ++_row < Cur.Data.Count;
-        public bool NextResult() { _set++; _row = -1; return Cur != null; }
 
         public string GetName(int i) => Cur.Names[i];
-        public int GetOrdinal(string name)
-        {
-            int i = Array.FindIndex(Cur.Names, n => string.Equals(n, name, StringComparison.OrdinalIgnoreCase));
-            return i >= 0 ? i : throw new IndexOutOfRangeException(name);
-        }
 
         public object GetValue(int i) => Values.Typed(Raw(i), Cur.Types[i]);
-        public object this[int i] => GetValue(i);
-        public object this[string name] => GetValue(GetOrdinal(name));
         public bool IsDBNull(int i) => Raw(i) is DBNull;
 
         public string GetString(int i) => Raw(i) is string s ? s : (string)Null(i);
         public int GetInt32(int i) { object v = Raw(i); return v is int n ? n : v is long l ? checked((int)l) : (int)Null(i); }
-        public long GetInt64(int i) { object v = Raw(i); return v is long l ? l : v is int n ? n : (long)Null(i); }
         public double GetDouble(int i) { object v = Raw(i); return v is double d ? d : v is int || v is long || v is decimal ? Convert.ToDouble(v) : (double)Null(i); }
-        public decimal GetDecimal(int i) { object v = Raw(i); return v is decimal m ? m : v is double || v is int || v is long ? Convert.ToDecimal(v) : (decimal)Null(i); }
         public bool GetBoolean(int i) { object v = Raw(i); return v is bool b ? b : v is long || v is int ? Convert.ToInt64(v) != 0 : (bool)Null(i); }
         public DateTime GetDateTime(int i) { object v = Raw(i); return v is DateTime d ? d : v is string s ? Values.ParseDate(s) : (DateTime)Null(i); }
         public TimeSpan GetTimeSpan(int i)

@@ -550,8 +550,7 @@ namespace System.Data.SqlClient
             string k = name.ToLowerInvariant();
             if (_params.TryGetValue(k, out SqlParameter p))
                 return p.SqlDbType == SqlDbType.NVarChar || p.SqlDbType == SqlDbType.VarChar || p.SqlDbType == SqlDbType.NChar
-                    || p.SqlDbType == SqlDbType.Char || p.SqlDbType == SqlDbType.NText || p.SqlDbType == SqlDbType.Text
-                    || (p.SqlDbType == SqlDbType.Variant && p.Value is string);
+                    || p.SqlDbType == SqlDbType.Char || p.SqlDbType == SqlDbType.NText || p.SqlDbType == SqlDbType.Text;
             return _vars.TryGetValue(k, out object v) && v is string;
         }
 
