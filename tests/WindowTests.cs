@@ -48,7 +48,7 @@ namespace BravaZo.Tests
                         return DialogResult.Cancel;
                     });
                 Assert.Equal(_db.RecipeId, recipeShown);
-                Assert.Contains(_db.Store.GetOrders(false).Last().BatchNumber, batchWindow);
+                Assert.Contains(_db.Store.GetOrders(false).OrderBy(o => o.Id).Last().BatchNumber, batchWindow);
                 Assert.Equal("2 batches", count.Caption);
             }
         }
