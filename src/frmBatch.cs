@@ -570,7 +570,11 @@ namespace BravaZo
 				Passed = pass,
 				Notes = txtQcNotes.Text
 			};
-			Run(() => _store.AddQcResult(result, ProductionUi.CurrentUser));
+			// Set only when the store takes the result; a refused one stays in the entry fields.
+			bool saved = false;
+			Run(() => { _store.AddQcResult(result, ProductionUi.CurrentUser); saved = true; });
+			if (!saved)
+				return;
 			// Clears the entry fields so the next sample starts blank. The sample number was
 			// already advanced by the reload inside Run.
 			spnQcValue.EditValue = null;
@@ -606,7 +610,10 @@ namespace BravaZo
 				StartTime = dtDownStart.EditValue as DateTime? ?? DateTime.Now,
 				EndTime = dtDownEnd.EditValue as DateTime?
 			};
-			Run(() => _store.LogDowntime(stop, ProductionUi.CurrentUser));
+			bool saved = false;
+			Run(() => { _store.LogDowntime(stop, ProductionUi.CurrentUser); saved = true; });
+			if (!saved)
+				return;
 			txtDownReason.Text = "";
 			// Resets the start to now for the next stop.
 			dtDownStart.EditValue = DateTime.Now;

@@ -7,6 +7,7 @@
  * System.Transactions transaction is active, no local transaction is started and the work, lock
  * included, joins the ambient one. Any failure rolls back the local transaction and rethrows.
  */
+using System;
 using System.Data.SqlClient;
 using System.Transactions;
 using MelvinixDataLib;
@@ -339,10 +340,16 @@ IF COL_LENGTH(N'dbo.ProdOrder', N'VarianceValue') IS NULL
                     // this command returns. A concurrent Ensure on another connection therefore
                     // waits here, for up to 30000 milliseconds, while the first one creates the
                     // tables. The lock only serializes callers that use the same resource name.
+                    // A negative status (timed out, cancelled, deadlock) means no lock was granted,
+                    // so the schema batch doesn't run.
                     using (var gate = new SqlCommand(
-                        "EXEC sp_getapplock @Resource = N'Melvinix.ProductionSchema', @LockMode = N'Exclusive', " +
-                        "@LockOwner = N'Transaction', @LockTimeout = 30000", conn, tx))
-                        gate.ExecuteNonQuery();
+                        "DECLARE @status int; EXEC @status = sp_getapplock @Resource = N'Melvinix.ProductionSchema', @LockMode = N'Exclusive', " +
+                        "@LockOwner = N'Transaction', @LockTimeout = 30000; SELECT @status", conn, tx))
+                    {
+                        int status = Convert.ToInt32(gate.ExecuteScalar());
+                        if (status < 0)
+                            throw new InvalidOperationException("The lock on the production tables was not granted (status " + status + ").");
+                    }
                     // The schema is sent as a single batch, which SQL Server compiles as a whole.
                     // Deferred name resolution lets the ProdSettings INSERT refer to a table that
                     // is created earlier in the same batch. The command must carry tx, because a

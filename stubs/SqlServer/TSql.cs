@@ -624,11 +624,15 @@ namespace System.Data.SqlClient
         private void Proc(List<Tok> toks)
         {
             int i = 1;
-            if (i + 1 < toks.Count && toks[i].K == TK.Param && toks[i + 1].Is("=")) i += 2;
+            string status = null;
+            if (i + 1 < toks.Count && toks[i].K == TK.Param && toks[i + 1].Is("=")) { status = toks[i].T; i += 2; }
             string name = i < toks.Count ? toks[i].T : "";
             if (i + 2 < toks.Count && toks[i + 1].Is(".")) name = toks[i + 2].T;
             if (name.Equals("sp_getapplock", StringComparison.OrdinalIgnoreCase) || name.Equals("sp_releaseapplock", StringComparison.OrdinalIgnoreCase))
+            {
+                if (status != null) Assign(status, null, TSql.Lex("0"));   // granted: the write lock is already held
                 return;
+            }
             throw new SqlException(2812, "Could not find stored procedure '" + name + "'.");
         }
 
