@@ -234,14 +234,16 @@ namespace BravaZo
 		/// Wraps every direct store change. Argument and invalid-operation exceptions carry a
 		/// message meant for the user, so they become warnings, and anything else is reported as a
 		/// save error. Changed is set only when the action returns, but the batch reloads either
-		/// way, so the view never shows a half-applied change.
+		/// way, so the view never shows a half-applied change. Returns whether the action went
+		/// through.
 		/// </summary>
-		private void Run(Action action)
+		private bool Run(Action action)
 		{
+			bool done = false;
 			try
 			{
 				action();
-				Changed = true;
+				Changed = done = true;
 			}
 			catch (ArgumentException ex)
 			{
@@ -256,6 +258,7 @@ namespace BravaZo
 				ProductionUi.Error(this, "The change could not be saved.", ex);
 			}
 			LoadBatch();
+			return done;
 		}
 
 		/// <summary>
@@ -570,10 +573,8 @@ namespace BravaZo
 				Passed = pass,
 				Notes = txtQcNotes.Text
 			};
-			// Set only when the store takes the result; a refused one stays in the entry fields.
-			bool saved = false;
-			Run(() => { _store.AddQcResult(result, ProductionUi.CurrentUser); saved = true; });
-			if (!saved)
+			// A result the store refuses stays in the entry fields.
+			if (!Run(() => _store.AddQcResult(result, ProductionUi.CurrentUser)))
 				return;
 			// Clears the entry fields so the next sample starts blank. The sample number was
 			// already advanced by the reload inside Run.
@@ -610,9 +611,7 @@ namespace BravaZo
 				StartTime = dtDownStart.EditValue as DateTime? ?? DateTime.Now,
 				EndTime = dtDownEnd.EditValue as DateTime?
 			};
-			bool saved = false;
-			Run(() => { _store.LogDowntime(stop, ProductionUi.CurrentUser); saved = true; });
-			if (!saved)
+			if (!Run(() => _store.LogDowntime(stop, ProductionUi.CurrentUser)))
 				return;
 			txtDownReason.Text = "";
 			// Resets the start to now for the next stop.
