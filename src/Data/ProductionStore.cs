@@ -567,9 +567,9 @@ namespace BravaZo.Data
             {
                 // The recipe is read inside the same transaction. A recipe that has been deleted
                 // or set inactive since the dialog opened is refused.
-                ProdRecipe r = ReadRecipe(cn, tx, batch.RecipeId);
-                if (r == null) throw new InvalidOperationException("That recipe no longer exists.");
-                if (!r.Active) throw new InvalidOperationException("That recipe is inactive.");
+                ProdRecipe recipe = ReadRecipe(cn, tx, batch.RecipeId);
+                if (recipe == null) throw new InvalidOperationException("That recipe no longer exists.");
+                if (!recipe.Active) throw new InvalidOperationException("That recipe is inactive.");
                 ProdSettings s = ReadSettings(cn, tx);
                 // All plant lines are loaded, active or not, because ReadPlantLines doesn't filter
                 // on Active. Both the batch's line and each stage's own line are looked up in this
@@ -578,7 +578,7 @@ namespace BravaZo.Data
 
                 // A line chosen for the batch wins over the recipe's default line. Having no line
                 // at all is allowed, but an id that no longer matches a row is refused.
-                int? lineId = batch.LineId ?? r.DefaultLineId;
+                int? lineId = batch.LineId ?? recipe.DefaultLineId;
                 PlantLine line = lineId != null && lines.ContainsKey(lineId.Value) ? lines[lineId.Value] : null;
                 if (lineId != null && line == null)
                     throw new InvalidOperationException("That plant line no longer exists.");
@@ -593,11 +593,11 @@ namespace BravaZo.Data
                 string batchNumber = NextBatchNumber(cn, tx, s.BatchFormat, line, productionDate);
                 // BatchNumbers.Expiry gets the production date and the recipe's shelf life; its
                 // result may be null, and a null is stored as NULL.
-                DateTime? expiry = BatchNumbers.Expiry(productionDate, r.ShelfLifeDays);
+                DateTime? expiry = BatchNumbers.Expiry(productionDate, recipe.ShelfLifeDays);
 
                 // The item's inventory description is used when there is one; otherwise the recipe
                 // name is used.
-                string description = ItemDescription(cn, tx, r.PartNumber) ?? r.Name;
+                string description = ItemDescription(cn, tx, recipe.PartNumber) ?? recipe.Name;
                 // The warehouse is chosen in this order: the one given for the batch, then the
                 // plant line's own warehouse, then the default from settings. It can end up null,
                 // and is then stored as NULL.
@@ -606,12 +606,12 @@ namespace BravaZo.Data
                                  : s.DefaultWarehouse;
 
                 // Where the batch currently is: the first stage that has to be worked.
-                int? firstStage = r.Stages.Count > 0 ? r.Stages.Min(st => st.StageNo) : (int?)null;
+                int? firstStage = recipe.Stages.Count > 0 ? recipe.Stages.Min(st => st.StageNo) : (int?)null;
 
                 // The recipe's quantities are written for OutputQty units, and ValidateRecipe
                 // keeps OutputQty above 0. For example, a 500-unit batch of a recipe that makes
                 // 200 gives a factor of 2.5.
-                double factor = batch.Qty / r.OutputQty;
+                double factor = batch.Qty / recipe.OutputQty;
 
                 // The planned end follows from the stage hours, or failing those from the line's rated speed.
                 DateTime? plannedEnd = null;
@@ -621,7 +621,7 @@ namespace BravaZo.Data
                     // The recipe's total stage hours are scaled by the factor. For example, stages
                     // of 1 and 2 hours at a factor of 2.5 give 7.5 hours, so a start at 08:00 ends
                     // at 15:30.
-                    double hours = r.Stages.Sum(st => st.StdHours) * factor;
+                    double hours = recipe.Stages.Sum(st => st.StdHours) * factor;
                     // With no stage hours, the line's rated speed is used instead: 500 units at
                     // 100 units an hour gives 5 hours. With neither, the planned end stays null.
                     if (hours <= 0 && line != null && line.RatedUnitsPerHour > 0)
@@ -637,10 +637,10 @@ namespace BravaZo.Data
                 {
                     cmd.Parameters.Add("@num", SqlDbType.NVarChar, 20).Value = orderNumber;
                     cmd.Parameters.Add("@batch", SqlDbType.NVarChar, 30).Value = batchNumber;
-                    cmd.Parameters.Add("@rid", SqlDbType.Int).Value = r.Id;
+                    cmd.Parameters.Add("@rid", SqlDbType.Int).Value = recipe.Id;
                     // The parent order id is stored as given; it isn't looked up here.
                     cmd.Parameters.Add("@parent", SqlDbType.Int).Value = DbVal(batch.ParentOrderId);
-                    cmd.Parameters.Add("@part", SqlDbType.NVarChar, 30).Value = r.PartNumber;
+                    cmd.Parameters.Add("@part", SqlDbType.NVarChar, 30).Value = recipe.PartNumber;
                     cmd.Parameters.Add("@desc", SqlDbType.NVarChar, 100).Value = DbText(Truncate(description, 100));
                     cmd.Parameters.Add("@line", SqlDbType.Int).Value = DbVal(lineId);
                     cmd.Parameters.Add("@wh", SqlDbType.NVarChar, 30).Value = DbText(warehouse);
@@ -659,7 +659,7 @@ namespace BravaZo.Data
 
                 // Each recipe stage is copied with its standard hours scaled by the factor. A
                 // stage without its own line falls back to the batch's line.
-                foreach (ProdRecipeStage st in r.Stages)
+                foreach (ProdRecipeStage st in recipe.Stages)
                     using (SqlCommand cmd = new SqlCommand(stageInsert, cn, tx))
                     {
                         cmd.Parameters.Add("@oid", SqlDbType.Int).Value = orderId;
@@ -671,7 +671,7 @@ namespace BravaZo.Data
                     }
 
                 int sort = 0;
-                foreach (ProdRecipeLine l in r.Lines)
+                foreach (ProdRecipeLine l in recipe.Lines)
                 {
                     // Unit cost is decided by line type. Material, packaging and by-product lines
                     // use the recipe's fixed cost if it has one, otherwise the item's current cost
@@ -684,20 +684,20 @@ namespace BravaZo.Data
 
                     // A line without its own description borrows the item's description; a line
                     // with neither keeps a null description.
-                    string description2 = l.Description;
-                    if (string.IsNullOrWhiteSpace(description2) && !string.IsNullOrWhiteSpace(l.PartNumber))
-                        description2 = ItemDescription(cn, tx, l.PartNumber);
+                    string lineDescription = l.Description;
+                    if (string.IsNullOrWhiteSpace(lineDescription) && !string.IsNullOrWhiteSpace(l.PartNumber))
+                        lineDescription = ItemDescription(cn, tx, l.PartNumber);
 
                     // The planned quantity comes from l.QtyFor, given the batch quantity and the
                     // recipe's output quantity. Sort numbers run from 0 in recipe order and carry
                     // on into the line-time lines below.
-                    InsertOrderLine(cn, tx, orderId, l.LineType, l.StageNo, l.PartNumber, description2,
-                        l.Unit, l.QtyFor(batch.Qty, r.OutputQty), unitCost, l.LotTracked, sort++);
+                    InsertOrderLine(cn, tx, orderId, l.LineType, l.StageNo, l.PartNumber, lineDescription,
+                        l.Unit, l.QtyFor(batch.Qty, recipe.OutputQty), unitCost, l.LotTracked, sort++);
                 }
 
                 // Plant-line time for the run: stage hours times the line's hourly cost, as an overhead
                 // line of its own per stage.
-                foreach (ProdRecipeStage st in r.Stages)
+                foreach (ProdRecipeStage st in recipe.Stages)
                 {
                     // Each stage is charged to its own line, or failing that the batch's line. A
                     // stage with no known line, a line with no cost per hour, or no time is
@@ -1589,7 +1589,7 @@ namespace BravaZo.Data
                 var o = LockOrder(cn, tx, orderId);
                 // ProductionRules returns a message when the move isn't allowed and null when it
                 // is.
-                string problem = ProductionRules.StatusChangeProblem(o.Item1, toStatus);
+                string problem = ProductionRules.StatusChangeProblem(o.Status, toStatus);
                 if (problem != null) throw new InvalidOperationException(problem);
 
                 // Any ledger row at all blocks cancelling, even if the postings net to zero. An
@@ -1636,7 +1636,7 @@ namespace BravaZo.Data
             using (SqlConnection cn = Open())
             using (SqlTransaction tx = cn.BeginTransaction())
             {
-                string status = LockOrder(cn, tx, orderId).Item1;
+                string status = LockOrder(cn, tx, orderId).Status;
                 if (!ProductionRules.CanWorkStages(status))
                     throw new InvalidOperationException("Stages can only be started on a released or running "
                         + "batch; this one is " + ProductionRules.Describe(status) + ".");
@@ -1673,7 +1673,7 @@ namespace BravaZo.Data
             using (SqlConnection cn = Open())
             using (SqlTransaction tx = cn.BeginTransaction())
             {
-                string status = LockOrder(cn, tx, orderId).Item1;
+                string status = LockOrder(cn, tx, orderId).Status;
                 if (!ProductionRules.CanWorkStages(status))
                     throw new InvalidOperationException("Stages can only be finished on a running batch; this one is "
                         + ProductionRules.Describe(status) + ".");
@@ -1720,7 +1720,7 @@ namespace BravaZo.Data
                 // Inside InScope, commands run on the enlisted connection without an explicit
                 // SqlTransaction, so ReadRecipe and ReadQcResults are given null.
                 SqlTransaction tx = null;
-                ProductionStore.LockedOrder o = LockOrderRow(cn, orderId, true);
+                LockedOrder o = LockOrderRow(cn, orderId, true);
                 if (!ProductionRules.CanDecideQc(o.Status))
                     throw new InvalidOperationException("QC decisions can be made once the batch has started; "
                         + "this one is " + ProductionRules.Describe(o.Status) + ".");
@@ -1732,11 +1732,11 @@ namespace BravaZo.Data
                     // answered first. Rejecting or holding doesn't need them resolved.
                     ProdRecipe recipe = ReadRecipe(cn, tx, o.RecipeId.Value);
                     List<ProdQcResult> results = ReadQcResults(cn, tx, orderId);
-                    List<string> fall = ProductionRules.QcShortfalls(
+                    List<string> shortfalls = ProductionRules.QcShortfalls(
                         recipe?.QcChecks ?? new List<ProdRecipeQcCheck>(), results);
-                    if (fall.Count > 0)
+                    if (shortfalls.Count > 0)
                         throw new InvalidOperationException("The batch can't be released yet:\n"
-                            + string.Join("\n", fall));
+                            + string.Join("\n", shortfalls));
                 }
                 // QcReleasedBy and QcReleasedDate are filled only for Released; every other status
                 // clears them.
