@@ -156,10 +156,10 @@ namespace BravaZo
             bool stock = _mode == PostMode.Output || ProdLineType.IsStockItem(type);
             bool physical = type == "Material" || type == "Packaging";
 
-            void Show(Control label, Control editor, bool v)
+            void Show(Control label, Control editor, bool visible)
             {
-                label.Visible = v;
-                editor.Visible = v;
+                label.Visible = visible;
+                editor.Visible = visible;
             }
 
             // Unplanned stock lines pick an item and unplanned non-stock lines type a description.
@@ -186,26 +186,26 @@ namespace BravaZo
             // Esc keeps angle brackets in batch, part or description text from being read as
             // markup by the HTML-enabled labels.
             string batch = Esc(_order.BatchNumber + " (" + _order.OrderNumber + ")");
-            string ofType = _line == null ? "" : Esc((_line.PartNumber is null ? "" : _line.PartNumber + "  ") + _line.Description);
+            string lineText = _line == null ? "" : Esc((_line.PartNumber is null ? "" : _line.PartNumber + "  ") + _line.Description);
 
             switch (_mode)
             {
                 case PostMode.Issue:
                     Text = "Issue to batch";
-                    lblWhat.Text = "Issue <b>" + ofType + "</b> to batch " + batch
+                    lblWhat.Text = "Issue <b>" + lineText + "</b> to batch " + batch
                                  + ". It comes off stock at the item's current cost.";
                     break;
                 case PostMode.Return:
                     Text = "Return from batch";
-                    lblWhat.Text = "Return unused <b>" + ofType + "</b> from batch " + batch
+                    lblWhat.Text = "Return unused <b>" + lineText + "</b> from batch " + batch
                                  + " to stock, at the cost it was issued at.";
                     break;
                 case PostMode.Book:
                     Text = type == "ByProduct" ? "Book by-product"
                          : type == "Labour" ? "Book labour" : "Book overhead";
                     lblWhat.Text = (type == "ByProduct"
-                        ? "By-product <b>" + ofType + "</b> of batch " + batch + " goes into stock and reduces the batch's cost."
-                        : "Book <b>" + ofType + "</b> on batch " + batch
+                        ? "By-product <b>" + lineText + "</b> of batch " + batch + " goes into stock and reduces the batch's cost."
+                        : "Book <b>" + lineText + "</b> on batch " + batch
                           + ". Enter a negative quantity to correct an earlier booking.");
                     break;
                 case PostMode.Unplanned:
@@ -301,7 +301,7 @@ namespace BravaZo
                 if ((_mode == PostMode.Issue || (_mode == PostMode.Unplanned && physical(type))) && !string.IsNullOrWhiteSpace(part) && warehouse.Length > 0)
                 {
                     double onHand = _store.GetStockOnHand(part, warehouse);
-                    double qty = (double)(decimal)spnQty.Value;
+                    double qty = (double)spnQty.Value;
                     lblInfo.Text = "In stock in " + Esc(warehouse) + ": " + onHand.ToString("#,##0.###")
                                    + (qty > onHand ? "<br><b>That is less than you are issuing; stock will go below 0.</b>" : "");
                 }
@@ -376,8 +376,8 @@ namespace BravaZo
         ProdPostResult BookOutput() => _store.BookOutput(new ProdOutput
         {
             OrderId = _order.Id,
-            GoodQty = (double)(decimal)spnQty.Value,
-            RejectQty = (double)(decimal)spnReject.Value,
+            GoodQty = (double)spnQty.Value,
+            RejectQty = (double)spnReject.Value,
             Warehouse = cboWarehouse.EditValue as string,
             ShiftId = lkShift.EditValue as int?,
             Notes = txtNotes.Text
@@ -408,8 +408,8 @@ namespace BravaZo
                 LineType = type,
                 PartNumber = _mode == PostMode.Unplanned ? slkItem.EditValue as string : null,
                 Description = txtDescription.Text,
-                Qty = (double)(decimal)spnQty.Value,
-                UnitCost = spnRate.Visible && spnRate.EditValue != null ? (double?)(decimal)spnRate.Value : null,
+                Qty = (double)spnQty.Value,
+                UnitCost = spnRate.Visible && spnRate.EditValue != null ? (double?)spnRate.Value : null,
                 Warehouse = cboWarehouse.Visible ? cboWarehouse.EditValue as string : null,
                 LotNumber = txtLot.Visible ? txtLot.Text : null,
                 ShiftId = lkShift.EditValue as int?,
