@@ -234,15 +234,14 @@ namespace BravaZo
             // Expected yield is a percentage; 1000 units at 95 gives 950 good units.
             var good = qty * recipe.ExpectedYieldPct / 100d;
 
-            // Holds the planned start, not the due date; the end time and expiry both count from
-            // it.
-            var due = dtStart.EditValue as DateTime?;
+            // The end time and expiry both count from the planned start.
+            var plannedStart = dtStart.EditValue as DateTime?;
             var runTime = stageHours > 0 ? stageHours.ToString("n1") + " hours"
-                          + (due.HasValue ? ", ends about " + due.Value.AddHours(stageHours).ToString("g") : "")
+                          + (plannedStart.HasValue ? ", ends about " + plannedStart.Value.AddHours(stageHours).ToString("g") : "")
                           : "no standard hours set";
             // Expiry counts from the start date, or today when no start is set; a null result is
             // shown as doesn't expire.
-            var expiry = BatchNumbers.Expiry(due?.Date ?? DateTime.Today, recipe.ShelfLifeDays);
+            var expiry = BatchNumbers.Expiry(plannedStart?.Date ?? DateTime.Today, recipe.ShelfLifeDays);
 
             lblEstimate.Text =
                 "<b>Run time:</b> " + runTime
